@@ -75,9 +75,9 @@ namespace Ikari
 				+"\r\nhttp://www.reader-site.example\r\n"
 				+"技术支持:support@reader-site.example\r\n"
 				+"电话:000-00000000\r\n";
-			iCoverFile = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase.Remove(0,8)) + "\\cover.jpg";
+			iCoverFile = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + System.IO.Path.DirectorySeparatorChar + "cover.jpg";
 			lbAbout.Left = (tabAbout.Width - lbAbout.Width) / 2;
-			tbSaveTo.Text = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase.Remove(0,8));
+			tbSaveTo.Text = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 		}
 
 		#endregion
@@ -934,6 +934,7 @@ namespace Ikari
 				lbChapters.Items.Insert(lbChapters.SelectedIndex + 1, tbCurrChapStr.Text);
 				iChapter.Insert(lbChapters.SelectedIndex + 1, "");
 			}
+			lbChapter.Text = String.Format(IKARI_CHAPTER_COUNT_FMT, lbChapters.Items.Count);
 			// 如果 条目数 > 索引 则选中新条目项...
 			if (lbChapters.Items.Count > lbChapters.SelectedIndex + 1) 
 			{
@@ -967,6 +968,7 @@ namespace Ikari
 				lbChapters.Items.RemoveAt(i);
 				// 当前项被删后就成了下一个，所以应该删除这项...
 				iChapter.RemoveAt(i);
+				lbChapter.Text = String.Format(IKARI_CHAPTER_COUNT_FMT, lbChapters.Items.Count);
 				// 如果删除后条目数不够则继续递减，否则就选中后一个item...
 				if (lbChapters.Items.Count <= i + 1) 
 				{
@@ -974,7 +976,7 @@ namespace Ikari
 				}
 				else 
 				{
-					lbChapters.SelectedIndex = i + 1;
+					lbChapters.SelectedIndex = i;
 				}
 			}
 		}
@@ -1105,7 +1107,7 @@ namespace Ikari
 					File.Delete(iCoverFile + ".tmp");
 				}
 
-				if(iCoverFile ==System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase.Remove(0,8)) + "\\cover.jpg")
+				if(iCoverFile ==System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + System.IO.Path.DirectorySeparatorChar + "cover.jpg")
 				{
 					//生成临时封面文件...
 					myCover = System.Drawing.Image.FromFile(iCoverFile);
@@ -1144,10 +1146,10 @@ namespace Ikari
 
 					//保存封面文件
 					myCover.Save(iCoverFile + ".tmp",System.Drawing.Imaging.ImageFormat.Jpeg);			
-					if(tbSaveTo.Text.EndsWith("\\"))
-						lbDefCover.Text = "您的缺省封面保存在：\n" + System.IO.Path.GetDirectoryName(tbSaveTo.Text) + "\\" + tbTitle.Text +".jpg";
+					if(tbSaveTo.Text.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()))
+						lbDefCover.Text = "您的缺省封面保存在：\n" + System.IO.Path.GetDirectoryName(tbSaveTo.Text) + System.IO.Path.DirectorySeparatorChar + tbTitle.Text +".jpg";
 					else
-						lbDefCover.Text = "您的缺省封面保存在：\n" + tbSaveTo.Text + "\\" + tbTitle.Text  +".jpg";
+						lbDefCover.Text = "您的缺省封面保存在：\n" + tbSaveTo.Text + System.IO.Path.DirectorySeparatorChar + tbTitle.Text  +".jpg";
 
 				}
 				else if(!File.Exists(iCoverFile + ".tmp"))
@@ -1342,7 +1344,7 @@ namespace Ikari
 		// 缺省封面
 		private void btDefCover_Click(object sender, System.EventArgs e)
 		{
-			iCoverFile = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase.Remove(0,8)) + "\\cover.jpg";
+			iCoverFile = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + System.IO.Path.DirectorySeparatorChar + "cover.jpg";
 			if (pbPreview.Width < 176) pbPreview.Width = 176;
 			if (pbPreview.Height< 208) pbPreview.Height= 208;
 			if (pbPreview.Left!= 56) pbPreview.Left = 56;
