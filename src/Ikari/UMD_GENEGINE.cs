@@ -30,8 +30,6 @@ namespace Ikari
 
 		// 书名、作者、出版年月日、作品类型、出版发行、制作者
 		private string[] iHeads;
-		// 书名
-		private string iTitle;
 		// 「封面」图片名
 		private string iCoverFile;
 		// 内容编号
@@ -66,7 +64,6 @@ namespace Ikari
 				return false;
 			}
 			iHeads = new string[] {title, author, year, month, day, gender, publisher, vendor};
-			iTitle = title;
 			iCoverFile = coverFile;
 			iCid = cid;
 			iSaveTo = saveTo;
@@ -91,7 +88,9 @@ namespace Ikari
 				}
 				byte[] content = Encoding.Unicode.GetBytes(text.ToString());
 
-				FileStream f = new FileStream(Path.Combine(iSaveTo, iTitle + ".umd"), FileMode.Create);
+				// 保存的文件名（不含扩展名）：保存目录下的书名...
+				string book = Path.Combine(iSaveTo, iHeads[0]);
+				FileStream f = new FileStream(book + ".umd", FileMode.Create);
 				BinaryWriter w = new BinaryWriter(f);
 				try
 				{
@@ -160,7 +159,7 @@ namespace Ikari
 						w.Write(r);
 						WriteBlock(w, r, jpg);
 						// 同时将封面保存至保存目录...
-						File.WriteAllBytes(Path.Combine(iSaveTo, iTitle + ".jpg"), jpg);
+						File.WriteAllBytes(book + ".jpg", jpg);
 					}
 					// 文件结束：文件总长度...
 					WriteHead(w, 0x0C, 1, 4);
