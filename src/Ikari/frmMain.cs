@@ -824,13 +824,13 @@ namespace Ikari
 			do
 			{
 				if (dlgOpenFile.ShowDialog() != DialogResult.OK) return;
-				iCoverFile = dlgOpenFile.FileName;
 				fs = File.OpenRead(dlgOpenFile.FileName);
 				if (fs.Length < COVER_LENGTH_MAX) fsflag = true;
 				else MessageBox.Show("您指定的封面文件过大！", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 			}
 			while (fsflag == false);// end=do...while
 			fs.Close();
+			iCoverFile = dlgOpenFile.FileName;
 
 			// 将「新封面」复制至临时文件...
 			File.Copy(iCoverFile, iCoverFile + ".tmp", true);
@@ -964,6 +964,9 @@ namespace Ikari
 			{
 				// 将当前索引存入新变量...
 				int i = lbChapters.SelectedIndex;
+				// 被删目录的改动随之丢弃，不再提示保存...
+				lbModified.Visible = false;
+				iModified = false;
 				// 分别删除条目、章节中的相应项目...
 				lbChapters.Items.RemoveAt(i);
 				// 当前项被删后就成了下一个，所以应该删除这项...
@@ -991,15 +994,15 @@ namespace Ikari
 				// 清空「内容」...
 				tbText.Clear();
 				// 打开文件，加载文本...
-				FileStream f = new FileStream(dlgOpenFile.FileName, FileMode.Open);
+				FileStream f = new FileStream(dlgOpenFile.FileName, FileMode.Open, FileAccess.Read);
 				// 设定空缓冲区...
 				byte[] b = new byte[f.Length];
 				// 读入bf，这里处理的是Unicode格式文件（如果是.txt，不存在此可能
 				// 性，处理txt时，注意是否可以识别）...
-				f.Read(b, 0, 2);
+				f.Read(b, 0, Math.Min(2, b.Length));
 				// 如果最初两个字符为0xfffe 则为Unicode文本，否则为非Unicode文本
 				// 则必须加以处理...
-				if (b[0] == 0xFF && b[1] == 0xFE) 
+				if (b.Length >= 2 && b[0] == 0xFF && b[1] == 0xFE) 
 				{
 					// Unicode格式文件，直接读入...
 					b = new byte[f.Length - 2];

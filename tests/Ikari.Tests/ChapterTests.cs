@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.IO;
+using System.Text;
 using System.Windows.Forms;
 using NUnit.Framework;
 
@@ -38,9 +40,39 @@ namespace Ikari.Tests
 				Assert.AreEqual("丙文", d.Get<TextBox>("tbText").Text);
 				Assert.AreEqual(new object[] {"甲文", "丙文", "丁文"}, d.Get<ArrayList>("iChapter").ToArray());
 
+				// 删除刚改过内容的目录：改动随之丢弃，不提示，也不写入别的目录...
+				lbChapters.SelectedIndex = 2;
+				d.Type("丁文改");
+				Assert.AreEqual(0, d.Answering("Yes", delegate { d.Call("btDelChap_Click"); }).Count);
+				Assert.AreEqual(new object[] {"第一章", "终章"}, new ArrayList(lbChapters.Items).ToArray());
+				Assert.AreEqual(new object[] {"甲文", "丙文"}, d.Get<ArrayList>("iChapter").ToArray());
+				Assert.AreEqual("丙文", d.Get<TextBox>("tbText").Text);
+
+				// 添加文件：另一程序正打开着（只许读取）的 UTF-16LE 文本，以及空文件...
+				string file = Path.Combine(Path.GetTempPath(), "ikari-" + Guid.NewGuid().ToString("N") + ".txt");
+				d.Get<OpenFileDialog>("dlgOpenFile").FileName = file;
+				try
+				{
+					File.WriteAllText(file, "文件里的内容", Encoding.Unicode);
+					using (new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Read))
+					{
+						Assert.AreEqual(1, d.Answering("Open", delegate { d.Call("btAddFile_Click"); }).Count);
+					}
+					Assert.AreEqual("文件里的内容", d.Get<TextBox>("tbText").Text);
+					Assert.IsTrue(d.Get<Label>("lbModified").Visible);
+
+					File.WriteAllBytes(file, new byte[0]);
+					Assert.AreEqual(1, d.Answering("Open", delegate { d.Call("btAddFile_Click"); }).Count);
+					Assert.AreEqual("", d.Get<TextBox>("tbText").Text);
+				}
+				finally
+				{
+					File.Delete(file);
+				}
+
 				d.Get<TextBox>("tbCurrChapStr").Text = "";
 				Assert.AreEqual(new string[] {"您输入的标题不合法！"}, d.Answering("OK", delegate { d.Call("btAddChap_Click"); }).ToArray());
-				Assert.AreEqual(3, lbChapters.Items.Count);
+				Assert.AreEqual(2, lbChapters.Items.Count);
 			}
 		}
 

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 namespace Ikari.Tests
 {
 	/// <summary>
-	/// 测试辅助：显示 frmMain，像用户一样切换页面、点击按钮，并回答弹出的消息框。
+	/// 测试辅助：显示 frmMain，像用户一样切换页面、点击按钮，并回答弹出的消息框与文件对话框。
 	/// </summary>
 	internal class FormDriver : IDisposable
 	{
@@ -57,8 +57,14 @@ namespace Ikari.Tests
 			Call("tbText_TextChanged");
 		}
 
-		// 执行 action，期间弹出的消息框由定时器点击文字为 button 的按钮，返回各消息框的内容...
+		// 执行 action，期间弹出的对话框由定时器点击文字为 button 的按钮，返回各对话框的内容...
 		public List<string> Answering(string button, Action action)
+		{
+			return Answering(new string[] {button}, action);
+		}
+
+		// 依次以 buttons 回答各对话框，最后一个用于其后所有对话框...
+		public List<string> Answering(string[] buttons, Action action)
 		{
 			List<string> texts = new List<string>();
 			Timer timer = new Timer();
@@ -73,9 +79,11 @@ namespace Ikari.Tests
 					}
 					foreach (Control c in f.Controls)
 					{
-						if (c is Button && c.Text == button)
+						if (c is Button && c.Text == buttons[Math.Min(texts.Count, buttons.Length - 1)])
 						{
-							texts.Add((string)f.GetType().GetField("msgbox_text", IKARI_PRIVATE).GetValue(f));
+							// 消息框记下其内容，文件对话框记下其标题...
+							FieldInfo text = f.GetType().GetField("msgbox_text", IKARI_PRIVATE);
+							texts.Add(text == null ? f.Text : (string)text.GetValue(f));
 							((Button)c).PerformClick();
 							return;
 						}

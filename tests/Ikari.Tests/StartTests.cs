@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
@@ -9,7 +10,7 @@ namespace Ikari.Tests
 	[TestFixture]
 	public class StartTests
 	{
-		// 启动后进入「2-封面图片」：缺省封面写上书名，存为 cover.jpg.tmp...
+		// 启动后进入「2-封面图片」：缺省封面写上书名，存为 cover.jpg.tmp；选择过大的封面被拒绝...
 		[Test]
 		public void CoverTabDrawsTitleOnDefaultCover()
 		{
@@ -37,6 +38,16 @@ namespace Ikari.Tests
 					Assert.Greater(changed, 20, "封面上没有写上书名");
 				}
 				Assert.AreEqual("您的缺省封面保存在：\n" + Path.Combine(dir, "封面测试.jpg"), d.Get<Label>("lbDefCover").Text);
+
+				// 选择封面：过大的封面被拒绝，取消后仍用原封面...
+				string big = Path.Combine(Path.GetTempPath(), "ikari-" + Guid.NewGuid().ToString("N") + ".jpg");
+				File.WriteAllBytes(big, new byte[20000]);
+				d.Get<OpenFileDialog>("dlgOpenFile").FileName = big;
+				List<string> texts = d.Answering(new string[] {"Open", "OK", "Cancel"}, delegate { d.Call("OpenFiles"); });
+				File.Delete(big);
+				Assert.AreEqual("您指定的封面文件过大！", texts[1]);
+				d.SelectTab(3);
+				Assert.Contains("封面文件：" + Path.Combine(dir, "cover.jpg"), d.Get<ListBox>("lbCheckList").Items);
 			}
 		}
 	}
