@@ -48,7 +48,7 @@ namespace Ikari
 		#region 主要方法...
 
 		// 初始化：检查并保存制作参数...
-		public bool Initialize(string title, string author, string year, string month, string day, string gender, string publisher, string vendor, string coverFile, int cid, string saveTo, ref ArrayList chapters, ref ArrayList chapterTitles, out string error)
+		public bool Initialize(string title, string author, string year, string month, string day, string genre, string publisher, string vendor, string coverFile, int cid, string saveTo, ref ArrayList chapters, ref ArrayList chapterTitles, out string error)
 		{
 			error = "";
 			// 没有任何目录则无法制作...
@@ -63,7 +63,7 @@ namespace Ikari
 				error = String.Format("保存目录不存在：{0}", saveTo);
 				return false;
 			}
-			iHeads = new string[] {title, author, year, month, day, gender, publisher, vendor};
+			iHeads = new string[] {title, author, year, month, day, genre, publisher, vendor};
 			iCoverFile = coverFile;
 			iCid = cid;
 			iSaveTo = saveTo;

@@ -55,16 +55,15 @@ namespace Ikari
 			//
 			iChapter = new ArrayList();
 			iChapStr = new ArrayList();
-			string[] GENDERS = {"现代文学","网络文学","古代文学","武侠小说","外国文学","外文原著","生活读物","电脑知识","法律典籍","科学教育","金融财经","体育故事","情爱文学","军事谋略","历史轶闻","地理风情","哲学宗教","其他类别"};
-			this.GENDERS = GENDERS;
+			GENRES = new string[] {"现代文学","网络文学","古代文学","武侠小说","外国文学","外文原著","生活读物","电脑知识","法律典籍","科学教育","金融财经","体育故事","情爱文学","军事谋略","历史轶闻","地理风情","哲学宗教","其他类别"};
 			InitializeComponent();
-			//初始化cbGender
-			foreach (string str in GENDERS) 
+			//初始化cbGenre
+			foreach (string str in GENRES) 
 			{
-				this.cbGender.Items.Add(str);
+				this.cbGenre.Items.Add(str);
 			}
 			// 选中缺省项
-			cbGender.SelectedIndex = 0;
+			cbGenre.SelectedIndex = 0;
 			lbInfo.Text = "注：以上各条最多可输入50个字，\r\n请尽量保证基本信息内容的正确性，\r\n以有利于他人使用和进行管理。\r\n";
 			lbAbout.Text = "示范软件工作室\r\n\r\n随时随地  享受阅读\r\n\r\n"
 				+ "taldeNoMaker Ver 1.0 Build:040730-1330\r\n手机电子图书文档制作"
@@ -123,8 +122,8 @@ namespace Ikari
 			this.lbInfo = new System.Windows.Forms.Label();
 			this.tbPublisher = new System.Windows.Forms.TextBox();
 			this.lbPublisher = new System.Windows.Forms.Label();
-			this.cbGender = new System.Windows.Forms.ComboBox();
-			this.lbGender = new System.Windows.Forms.Label();
+			this.cbGenre = new System.Windows.Forms.ComboBox();
+			this.lbGenre = new System.Windows.Forms.Label();
 			this.dtpDate = new System.Windows.Forms.DateTimePicker();
 			this.lbDate = new System.Windows.Forms.Label();
 			this.tbAuthor = new System.Windows.Forms.TextBox();
@@ -263,8 +262,8 @@ namespace Ikari
 			this.tabInfo.Controls.Add(this.lbInfo);
 			this.tabInfo.Controls.Add(this.tbPublisher);
 			this.tabInfo.Controls.Add(this.lbPublisher);
-			this.tabInfo.Controls.Add(this.cbGender);
-			this.tabInfo.Controls.Add(this.lbGender);
+			this.tabInfo.Controls.Add(this.cbGenre);
+			this.tabInfo.Controls.Add(this.lbGenre);
 			this.tabInfo.Controls.Add(this.dtpDate);
 			this.tabInfo.Controls.Add(this.lbDate);
 			this.tabInfo.Controls.Add(this.tbAuthor);
@@ -337,23 +336,23 @@ namespace Ikari
 			this.lbPublisher.TabIndex = 24;
 			this.lbPublisher.Text = "出版发行　　　　　　　　　　　　（选填项目）这本书的原始发行机构";
 			// 
-			// cbGender
+			// cbGenre
 			// 
-			this.cbGender.Location = new System.Drawing.Point(104, 128);
-			this.cbGender.Name = "cbGender";
-			this.cbGender.Size = new System.Drawing.Size(168, 21);
-			this.cbGender.TabIndex = 23;
-			this.cbGender.Text = "（无）";
+			this.cbGenre.Location = new System.Drawing.Point(104, 128);
+			this.cbGenre.Name = "cbGenre";
+			this.cbGenre.Size = new System.Drawing.Size(168, 21);
+			this.cbGenre.TabIndex = 23;
+			this.cbGenre.Text = "（无）";
 			// 
-			// lbGender
+			// lbGenre
 			// 
-			this.lbGender.BackColor = System.Drawing.Color.Transparent;
-			this.lbGender.Font = new System.Drawing.Font("Microsoft Sans Serif", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
-			this.lbGender.Location = new System.Drawing.Point(40, 128);
-			this.lbGender.Name = "lbGender";
-			this.lbGender.Size = new System.Drawing.Size(560, 16);
-			this.lbGender.TabIndex = 22;
-			this.lbGender.Text = "作品类型　　　　　　　　　　　　（选填项目）这本书内容的题材类型";
+			this.lbGenre.BackColor = System.Drawing.Color.Transparent;
+			this.lbGenre.Font = new System.Drawing.Font("Microsoft Sans Serif", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+			this.lbGenre.Location = new System.Drawing.Point(40, 128);
+			this.lbGenre.Name = "lbGenre";
+			this.lbGenre.Size = new System.Drawing.Size(560, 16);
+			this.lbGenre.TabIndex = 22;
+			this.lbGenre.Text = "作品类型　　　　　　　　　　　　（选填项目）这本书内容的题材类型";
 			// 
 			// dtpDate
 			// 
@@ -725,8 +724,8 @@ namespace Ikari
 
 		#region #定义...
 
-		//取得所有性别种类
-		private string[] GENDERS;
+		//取得所有作品类型
+		private string[] GENRES;
 		// 「封面」图片名
 		private string iCoverFile;
 		// 上一次选择目录标题
@@ -761,8 +760,8 @@ namespace Ikari
 		private System.Windows.Forms.TabPage tabMake;		// tabMake
 		private System.Windows.Forms.TextBox tbPublisher;	// tbPublisher
 		private System.Windows.Forms.Label lbPublisher;		// lbPublisher
-		private System.Windows.Forms.ComboBox cbGender;		// cbGender
-		private System.Windows.Forms.Label lbGender;		// lbGender
+		private System.Windows.Forms.ComboBox cbGenre;		// cbGenre
+		private System.Windows.Forms.Label lbGenre;		// lbGenre
 		private System.Windows.Forms.DateTimePicker dtpDate;// dtpDate
 		private System.Windows.Forms.Label lbDate;			// lbDate
 		private System.Windows.Forms.TextBox tbAuthor;		// tbAuthor
@@ -1187,7 +1186,7 @@ namespace Ikari
 				// 插入「出版日期」 一项...
 				lbCheckList.Items.Add(String.Format("出版日期：{0}",dtpDate.Text));
 				// 插入「体裁类型」 一项...
-				lbCheckList.Items.Add(String.Format("体裁类型：{0}",cbGender.Text));
+				lbCheckList.Items.Add(String.Format("体裁类型：{0}",cbGenre.Text));
 				// 插入「发行机构」 一项...
 				lbCheckList.Items.Add(String.Format("出版发行：{0}",tbPublisher.Text));
 				// 插入「封面文件」项...
@@ -1243,7 +1242,7 @@ namespace Ikari
 			calcid  = rand.Next(UMD_FREE_CID_MIN + 1,UMD_FREE_CID_MIN * 10);
 			//初始化参数
 			string error;
-			if (umd.Initialize(tbTitle.Text,tbAuthor.Text,year,month,day,cbGender.Text,tbPublisher.Text,"DIY_GENERATED",iCoverFile,calcid,tbSaveTo.Text,ref iChapter,ref iChapStr,out error)==false)
+			if (umd.Initialize(tbTitle.Text,tbAuthor.Text,year,month,day,cbGenre.Text,tbPublisher.Text,"DIY_GENERATED",iCoverFile,calcid,tbSaveTo.Text,ref iChapter,ref iChapStr,out error)==false)
 			{
 				MessageBox.Show("初始化生成引擎错误：\n" + error, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				return;
