@@ -106,7 +106,7 @@ namespace Ikari
 		{
 			System.Resources.ResourceManager resources = new System.Resources.ResourceManager(typeof(frmMain));
 			this.pbLogo = new System.Windows.Forms.PictureBox();
-			this.btOpenTextFiles = new System.Windows.Forms.Button();
+			this.btOpenCover = new System.Windows.Forms.Button();
 			this.dlgOpenFile = new System.Windows.Forms.OpenFileDialog();
 			this.btGO = new System.Windows.Forms.Button();
 			this.conMenuEditor = new System.Windows.Forms.ContextMenu();
@@ -174,16 +174,16 @@ namespace Ikari
 			this.pbLogo.TabIndex = 0;
 			this.pbLogo.TabStop = false;
 			// 
-			// btOpenTextFiles
+			// btOpenCover
 			// 
-			this.btOpenTextFiles.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-			this.btOpenTextFiles.Font = new System.Drawing.Font("Microsoft Sans Serif", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
-			this.btOpenTextFiles.Location = new System.Drawing.Point(296, 48);
-			this.btOpenTextFiles.Name = "btOpenTextFiles";
-			this.btOpenTextFiles.Size = new System.Drawing.Size(136, 24);
-			this.btOpenTextFiles.TabIndex = 5;
-			this.btOpenTextFiles.Text = "选择封面";
-			this.btOpenTextFiles.Click += new System.EventHandler(this.OpenFiles);
+			this.btOpenCover.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+			this.btOpenCover.Font = new System.Drawing.Font("Microsoft Sans Serif", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+			this.btOpenCover.Location = new System.Drawing.Point(296, 48);
+			this.btOpenCover.Name = "btOpenCover";
+			this.btOpenCover.Size = new System.Drawing.Size(136, 24);
+			this.btOpenCover.TabIndex = 5;
+			this.btOpenCover.Text = "选择封面";
+			this.btOpenCover.Click += new System.EventHandler(this.btOpenCover_Click);
 			// 
 			// dlgOpenFile
 			// 
@@ -422,7 +422,7 @@ namespace Ikari
 			this.tabCover.Controls.Add(this.btDefCover);
 			this.tabCover.Controls.Add(this.pbPreview);
 			this.tabCover.Controls.Add(this.pbPhoneBack);
-			this.tabCover.Controls.Add(this.btOpenTextFiles);
+			this.tabCover.Controls.Add(this.btOpenCover);
 			this.tabCover.Location = new System.Drawing.Point(4, 25);
 			this.tabCover.Name = "tabCover";
 			this.tabCover.Size = new System.Drawing.Size(632, 307);
@@ -748,7 +748,7 @@ namespace Ikari
 		/// 必需的设计器变量。
 		/// </summary>
 		private System.ComponentModel.IContainer components;
-		private System.Windows.Forms.Button btOpenTextFiles;
+		private System.Windows.Forms.Button btOpenCover;
 		private System.Windows.Forms.ContextMenu conMenuEditor;
 		private System.Windows.Forms.MenuItem menuItemCut;
 		private System.Windows.Forms.MenuItem menuItemCopy;
@@ -808,7 +808,7 @@ namespace Ikari
 		}
 
 		// 选择「封面图片」按钮响应
-		private void OpenFiles(object sender, System.EventArgs e)
+		private void btOpenCover_Click(object sender, System.EventArgs e)
 		{
 			// 当用户浏览新的封面文件是，删除临时封面文件
 			if (File.Exists(iCoverFile + ".tmp")) 

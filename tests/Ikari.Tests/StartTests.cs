@@ -43,7 +43,7 @@ namespace Ikari.Tests
 				string big = Path.Combine(Path.GetTempPath(), "ikari-" + Guid.NewGuid().ToString("N") + ".jpg");
 				File.WriteAllBytes(big, new byte[20000]);
 				d.Get<OpenFileDialog>("dlgOpenFile").FileName = big;
-				List<string> texts = d.Answering(new string[] {"Open", "OK", "Cancel"}, delegate { d.Call("OpenFiles"); });
+				List<string> texts = d.Answering(new string[] {"Open", "OK", "Cancel"}, delegate { d.Call("btOpenCover_Click"); });
 				File.Delete(big);
 				Assert.AreEqual("您指定的封面文件过大！", texts[1]);
 				d.SelectTab(3);
