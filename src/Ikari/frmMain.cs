@@ -23,7 +23,7 @@ namespace Ikari
 		private const string IKARI_VIRGIN_TITLE		= "（未命名）";
 		// VIRGIN_AUTHOR 「作者」默认值，在输出时检查是否为此默认值
 		private const string IKARI_VIRGIN_AUTHOR	= "（无名氏）";
-		// VIRGIN_CHAP_PATH 「目录标题」默认值
+		// VIRGIN_CHAP_STR 「目录标题」默认值
 		private const string IKARI_VIRGIN_CHAP_STR	= "<添加目录标题...>";
 		// KEY STRING NULL
 		private const string IKARI_NULL_STR			= "";
@@ -1012,7 +1012,7 @@ namespace Ikari
 					// 否则不是Unicode文件，亦可当作默认编码的文本进行处理...
 					f.Seek(0, SeekOrigin.Begin);
 					f.Read(b, 0, b.Length);
-					b = System.Text.Encoding.Convert(UTF8Encoding.Default, UnicodeEncoding.Unicode, b);
+					b = Encoding.Convert(Encoding.Default, Encoding.Unicode, b);
 				}
 				// 加载文件至「内容框」...
 				tbText.Text = Encoding.Unicode.GetString(b);
@@ -1115,7 +1115,7 @@ namespace Ikari
 					myCover = System.Drawing.Image.FromFile(iCoverFile);
 					System.Drawing.Graphics myImageGraphic = System.Drawing.Graphics.FromImage(myCover);
 
-					ArrayList chaparray = new ArrayList();
+					ArrayList titleLines = new ArrayList();
 					System.Drawing.Font myFont=new System.Drawing.Font("宋体",16);
 					string newstring = "";
 					for(int p=0;p<tbTitle.Text.Length;p++)
@@ -1123,16 +1123,16 @@ namespace Ikari
 						newstring += tbTitle.Text.Substring(p,1);
 						if((int)myImageGraphic.MeasureString(newstring,myFont).Width > 150)
 						{
-							chaparray.Add(newstring.Substring(0,newstring.Length-1));
+							titleLines.Add(newstring.Substring(0,newstring.Length-1));
 							newstring = tbTitle.Text.Substring(p,1);
 						}
 					}
-					chaparray.Add(newstring);
+					titleLines.Add(newstring);
 
 					int q;
-					for(q=0;q<chaparray.Count;q++)
+					for(q=0;q<titleLines.Count;q++)
 					{					
-						myImageGraphic.DrawString((string)chaparray[q],myFont,System.Drawing.Brushes.White,(float)(176-myImageGraphic.MeasureString((string)chaparray[q],myFont).Width)/2,(float)(30+(myFont.Height+3)*q));
+						myImageGraphic.DrawString((string)titleLines[q],myFont,System.Drawing.Brushes.White,(176-myImageGraphic.MeasureString((string)titleLines[q],myFont).Width)/2,30+(myFont.Height+3)*q);
 					}
 					myImageGraphic.ReleaseHdc(myImageGraphic.GetHdc());
 
@@ -1140,18 +1140,18 @@ namespace Ikari
 					pbPreview.Image = System.Drawing.Image.FromFile(iCoverFile);
 					System.Drawing.Graphics pbPreviewGraphic = System.Drawing.Graphics.FromImage(pbPreview.Image);
 
-					for(q=0;q<chaparray.Count;q++)
+					for(q=0;q<titleLines.Count;q++)
 					{					
-						pbPreviewGraphic.DrawString((string)chaparray[q],myFont,System.Drawing.Brushes.White,(float)(176-pbPreviewGraphic.MeasureString((string)chaparray[q],myFont).Width)/2,(float)(30+(myFont.Height+3)*q));
+						pbPreviewGraphic.DrawString((string)titleLines[q],myFont,System.Drawing.Brushes.White,(176-pbPreviewGraphic.MeasureString((string)titleLines[q],myFont).Width)/2,30+(myFont.Height+3)*q);
 					}
 					pbPreviewGraphic.ReleaseHdc(pbPreviewGraphic.GetHdc());
 
 					//保存封面文件
 					myCover.Save(iCoverFile + ".tmp",System.Drawing.Imaging.ImageFormat.Jpeg);			
 					if(tbSaveTo.Text.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()))
-						lbDefCover.Text = "您的缺省封面保存在：\n" + System.IO.Path.GetDirectoryName(tbSaveTo.Text) + System.IO.Path.DirectorySeparatorChar + tbTitle.Text +".jpg";
+						lbDefCover.Text = "您的缺省封面保存在：\n" + System.IO.Path.GetDirectoryName(tbSaveTo.Text) + System.IO.Path.DirectorySeparatorChar + tbTitle.Text + IKARI_FILENAME_EXT_JPG;
 					else
-						lbDefCover.Text = "您的缺省封面保存在：\n" + tbSaveTo.Text + System.IO.Path.DirectorySeparatorChar + tbTitle.Text  +".jpg";
+						lbDefCover.Text = "您的缺省封面保存在：\n" + tbSaveTo.Text + System.IO.Path.DirectorySeparatorChar + tbTitle.Text + IKARI_FILENAME_EXT_JPG;
 
 				}
 				else if(!File.Exists(iCoverFile + ".tmp"))
@@ -1208,7 +1208,7 @@ namespace Ikari
 						iTotalen += (((string)iChapter[i]).Length+1)*2;	// 算上\0...
 						// 加至entry以备写入...
 						iChapStr.Add(lbChapters.Items[i]);
-						lbCheckList.Items.Add(String.Format("　　　　标题：{0}",(string)lbChapters.Items[i]));
+						lbCheckList.Items.Add(String.Format("　　　　标题：{0}",lbChapters.Items[i]));
 					}
 				}
 				// 分割分隔行
